@@ -1,6 +1,4 @@
-// The engine's part, for a console: builds each scene as the Unity scene would hold it, runs
-// frames of 0.1 s, steers the player's car at its next checkpoint as the player's hands, and reads
-// one command a line (README). Usage: race [SPEED]
+// The engine's part, for a console (README).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,73 +10,86 @@ using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
-public class Example : IDisposable
+public class Example
 {
+    const BindingFlags Declared = BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly;
     readonly float speed;
     readonly Dictionary<string, string> seen = new();
     readonly Dictionary<string, List<string>> changes = new();
     public bool ended;
+    int loads;
 
     public static void Main(string[] args)
     {
-        if (args.FirstOrDefault() != "race")
+        bool online = args.FirstOrDefault() == "online" && args.Length > 1;
+        if (args.FirstOrDefault() != "race" && !online)
         {
-            Console.WriteLine("usage: race [SPEED]");
+            Console.WriteLine("usage: race [SPEED] | online NAME [SPEED]");
             return;
         }
-        using var game = new Example(float.Parse(args.ElementAtOrDefault(1) ?? "30", CultureInfo.InvariantCulture));
+        var game = new Example(online ? args[1] : null, float.Parse(args.ElementAtOrDefault(online ? 2 : 1) ?? "30", CultureInfo.InvariantCulture));
         for (string line; !game.ended && (line = Console.ReadLine()) != null;)
             game.Do(line);
     }
 
-    /// <summary>The offline race against the AI car, signed in as Player; speed in metres a second.</summary>
-    public Example(float speed)
+    /// <summary>Online as name, from the lobby; with none, the race against the AI car as Player.</summary>
+    public Example(string name, float speed)
     {
         this.speed = speed;
         Application.sceneLoader = Load;
-        foreach (var name in new[] { "SportCar", "RallyCar" })
+        foreach (var carName in new[] { "SportCar", "RallyCar" })
         {
-            var car = new GameObject(name) { tag = "Player" };
+            var car = new GameObject(carName) { tag = "Player" };
             car.AddComponent<RCC_CarControllerV3>();
             car.AddComponent<RTM_CarTracker>();
             car.AddComponent<PlayerManager>();
-            Resources.Store("PlayerCars/" + name, car);
+            Resources.Store("PlayerCars/" + carName, car);
         }
         PlayerPrefs.SetString("CarSelected", "SportCar");
-        Social.localUser = new LocalUser { account = "Player" };
-        Social.localUser.Authenticate(signedIn => { });
-        var manager = new GameObject("RTM_Manager").AddComponent<RTM_Manager>();
-        manager.fakeMatch = true;
-        manager.players[0].name = Social.localUser.userName;
-        manager.players[1].name = "AI";
-        manager.players[1].carName = "RallyCar";
-        Application.LoadLevel("RTM_Map1");
+        Social.localUser = new LocalUser { account = name ?? "Player" };
+        var rtm = new GameObject("RTM_Manager").AddComponent<RTM_Manager>();
+        rtm.fakeMatch = name == null;
+        rtm.players[0] = new RTM_Player { name = Social.localUser.account, carName = "SportCar" };
+        rtm.players[1] = new RTM_Player { name = "AI", carName = "RallyCar" };
+        if (rtm.fakeMatch)
+            Social.localUser.Authenticate(signedIn => { });
+        Application.LoadLevel(rtm.fakeMatch ? "RTM_Map1" : "Lobby");
         Frame();
     }
 
     void Load(string level)
     {
+        loads++;
         if (level == "RTM_Map1")
         {
-            // A square track of four 100 m sides, the staggered grid behind the finish line.
-            var checkpoints = new[] { (0, 100), (100, 100), (100, 0), (0, 0) }.Select((corner, i) =>
+            // A square of 100 m sides; the grid is behind the finish line, Checkpoint4.
+            Checkpoint next = null;
+            for (int i = 4; i > 0; i--)
             {
-                var checkpoint = new GameObject("Checkpoint" + (i + 1)).AddComponent<Checkpoint>();
-                checkpoint.transform.position = new Vector3(corner.Item1, 0, corner.Item2);
-                return checkpoint;
-            }).ToArray();
-            for (int i = 0; i < 4; i++)
-                checkpoints[i].nextCheckpoint = checkpoints[(i + 1) % 4];
-            checkpoints[3].endsLap = true;
+                var checkpoint = new GameObject("Checkpoint" + i).AddComponent<Checkpoint>();
+                checkpoint.transform.position = new Vector3(i % 4 > 1 ? 100 : 0, 0, i < 3 ? 100 : 0);
+                (checkpoint.nextCheckpoint, checkpoint.endsLap, next) = (next, i == 4, checkpoint);
+            }
+            GameObject.Find("Checkpoint4").GetComponent<Checkpoint>().nextCheckpoint = next;
             new GameObject("GoogleMobileAds").AddComponent<GoogleMobileAdsDemoScript>();
             new GameObject("UnityAds").AddComponent<UnityAdsManager>();
             var race = Fill(new GameObject("RTM_LevelLoader").AddComponent<RTM_LevelLoader>(),
-                "RaceUI EndRacePanel CarCamera introCamera1 MiniMapCamera Winlose promptPanel");
+                "RaceUI EndRacePanel introCamera1 MiniMapCamera Winlose promptPanel Accept Decline");
             race.startTimestamp = 7;
             for (int i = 0; i < 2; i++)
                 (race.spawner[i].tag, race.spawner[i].transform.position) = ("startposition", new Vector3(4 * i - 2, 0, 4 * i - 8));
-            foreach (var camera in race.introCamera.Append(race.CarCamera))
-                camera.gameObject.tag = "MainCamera";
+            // On from the start, under the intro cameras: the one main camera.
+            race.CarCamera.gameObject.tag = "MainCamera";
+            var follow = race.CarCamera.gameObject.AddComponent<RTM_SmoothFollow>();
+            foreach (var (field, value) in new[] { ("distance", 6f), ("height", 2f), ("rotationDamping", 3f), ("heightDamping", 2f) })
+                typeof(RTM_SmoothFollow).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(follow, value);
+            race.MiniMapCamera.AddComponent<PosCamera>();
+            race.navObj[1].tag = "AI";
+        }
+        else if (level == "Lobby")
+        {
+            new GameObject("GUIManager").AddComponent<GUIManager>().playerLevel = "1";
+            Fill(new GameObject("RTM_Menu").AddComponent<RTM_Menu>(), "readyLbl0 readyLbl1 loading");
         }
         else
         {
@@ -87,13 +98,10 @@ public class Example : IDisposable
         }
     }
 
-    /// <summary>
-    /// Gives each public field of the script for scene objects its own, named after the field (NAME0
-    /// and NAME1 for an array), as the scene does; those named in hidden start hidden.
-    /// </summary>
+    /// <summary>Gives each field for a scene object its own, named after it (NAME0, NAME1 for two).</summary>
     static T Fill<T>(T script, string hidden) where T : MonoBehaviour
     {
-        foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+        foreach (var field in typeof(T).GetFields(Declared))
         {
             var type = field.FieldType.GetElementType() ?? field.FieldType;
             if (!type.IsSubclassOf(typeof(Object)) || type == typeof(RTM_Manager))
@@ -110,14 +118,14 @@ public class Example : IDisposable
         return script;
     }
 
-    /// <summary>Runs one command (README), then prints each text changed and each object shown or hidden.</summary>
+    /// <summary>Runs one command, then prints each text changed and each object shown or hidden.</summary>
     public void Do(string line)
     {
         var words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
         if (words.Length == 0)
             return;
         var script = (MonoBehaviour)Object.FindObjectOfType<RTM_LevelLoader>() ?? Object.FindObjectOfType<RTM_Menu>();
-        var button = script?.GetType().GetMethod(words[0], BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+        var button = script?.GetType().GetMethod(words[0], Declared);
         if (words[0] == "wait")
             for (int n = (int)Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) * 10); n > 0 && !ended; n--)
                 Frame();
@@ -126,31 +134,28 @@ public class Example : IDisposable
             var o = Resources.FindObjectsOfTypeAll<GameObject>().FirstOrDefault(o => o.name == words[1]);
             Console.WriteLine(o ? $"{o.name}: position {o.transform.position} angles {o.transform.eulerAngles}" : "no object " + words[1]);
         }
-        else if (words[0] == "msg")
-        {
-            RTM_Manager.instance.OnRealTimeMessageReceived(true, "opponent", Encoding.Default.GetBytes(words[^1]));
-            Frame();
-        }
-        else if (button?.GetParameters().Length == words.Length - 1)
-        {
-            button.Invoke(script, button.GetParameters().Select(p => Convert.ChangeType(words[1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray());
-            Frame();
-        }
-        else
+        else if (words[0] != "msg" && button?.GetParameters().Length != words.Length - 1)
             Console.WriteLine("no button " + string.Join(' ', words) + " in this scene");
+        else
+        {
+            if (words[0] == "msg")
+                RTM_Manager.instance.OnRealTimeMessageReceived(true, "opponent", Encoding.Default.GetBytes(words[^1]));
+            else
+                button.Invoke(script, button.GetParameters().Select(p => Convert.ChangeType(words[1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray());
+            Frame();
+        }
         foreach (var (name, values) in changes)
-            Console.WriteLine(name + ": " + string.Join(" -> ", values.Count <= 8 ? values
-                : values.Take(3).Append($"... {values.Count - 6} more ...").Concat(values.TakeLast(3))));
+            Console.WriteLine(name + ": " + string.Join(" -> ", values.Count < 9 ? values : [.. values[..3], "...", .. values[^3..]]));
         changes.Clear();
     }
 
-    /// <summary>The player's hands on the car, a frame, and what it changed on screen.</summary>
+    // The player's hands, a frame (and a new scene's first), and what it changed.
     void Frame()
     {
-        var car = RTM_Manager.instance ? RTM_Manager.instance.CurrentPlayer : null;
-        var hands = car ? car.GetComponent<RCC_CarControllerV3>() : null;
-        if (hands)
-            (hands.destination, hands.throttle) = (car.GetComponent<RTM_CarTracker>().currentWaypoint.transform, speed);
+        var car = RTM_Manager.instance.CurrentPlayer;
+        if (car)
+            (car.GetComponent<RCC_CarControllerV3>().destination, car.GetComponent<RCC_CarControllerV3>().throttle) = (car.GetComponent<RTM_CarTracker>().currentWaypoint.transform, speed);
+        int before = loads;
         Application.RunFrame(0.1f);
         foreach (var o in Resources.FindObjectsOfTypeAll<GameObject>())
         {
@@ -160,7 +165,7 @@ public class Example : IDisposable
                 (changes.TryGetValue(o.name, out var values) ? values : changes[o.name] = new() { old }).Add(value);
             seen[o.name] = value;
         }
+        if (loads != before)
+            Frame();
     }
-
-    public void Dispose() => Application.Quit();
 }

@@ -168,7 +168,6 @@ public class RTM_LevelLoader: MonoBehaviour {
         {
             state = RaceState.FINISHED;
 
-            // Both branches show the same text; only the recorded winner name differs.
             if (rtm.players[0].carObj.GetComponent<RTM_CarTracker>().currentPosition == 1)
             {
                 instance.Winlose.gameObject.SetActive(true);
@@ -179,7 +178,7 @@ public class RTM_LevelLoader: MonoBehaviour {
             else if (rtm.players[1].carObj.GetComponent<RTM_CarTracker>().currentPosition == 1)
             {
                 instance.Winlose.gameObject.SetActive(true);
-                instance.Winlose.text = "YOU WIN...!!!";
+                instance.Winlose.text = "YOU LOSE...!!!";
                 rtm.Winner = rtm.players[1].name;
             }
 

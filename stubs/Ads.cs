@@ -1,5 +1,4 @@
-// Stand-ins for Google Mobile Ads (its GoogleMobileAdsDemoScript) and Unity Ads (UnityAdsManager):
-// no ad is shown; they print what they would do.
+// Stand-ins for Google Mobile Ads and Unity Ads: they print what they would do.
 using UnityEngine;
 
 public class GoogleMobileAdsDemoScript : MonoBehaviour

@@ -1,6 +1,5 @@
-// Stand-in for Google Play Games, a game's server that can't be had here: its local user is
-// Social.localUser; the real-time messages sent go nowhere: they are printed (a message sent frame
-// after frame, once) and kept for tests to read.
+// Stand-in for Google Play Games (a game's server): messages sent are printed (one sent frame after
+// frame, once) and kept.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -10,14 +9,14 @@ namespace GooglePlayGames;
 
 public class PlayGamesPlatform
 {
-    public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
+    public static PlayGamesPlatform Instance { get; } = new();
     public LocalUser localUser => Social.localUser;
-    public RealTimeMultiplayer RealTime { get; } = new RealTimeMultiplayer();
+    public RealTimeMultiplayer RealTime { get; } = new();
 }
 
 public class RealTimeMultiplayer
 {
-    public readonly List<string> sent = new List<string>();
+    public readonly List<string> sent = new();
 
     public void SendMessageToAll(bool reliable, byte[] data)
     {

@@ -1,6 +1,5 @@
-// Stand-in for Realistic Car Controller: no physics. The car drives straight at its driver's
-// destination at the driver's throttle (m/s) while it can be controlled, and its speed (km/h) is
-// read off its movement; the AI driver aims it at the car's next checkpoint.
+// Stand-in for Realistic Car Controller: no physics. A car that can be controlled drives straight
+// at its destination at its throttle (m/s); the AI driver aims it at its next checkpoint.
 using mivilix;
 using UnityEngine;
 
@@ -15,11 +14,11 @@ public class RCC_CarControllerV3 : MonoBehaviour
 
     void Update()
     {
-        var way = destination ? destination.position - transform.position : new Vector3();
-        if (canControl && way.magnitude > 0)
+        if (canControl && destination)
         {
+            var way = destination.position - transform.position;
             transform.LookAt(destination);
-            transform.position += way * (System.Math.Min(throttle * Time.deltaTime, way.magnitude) / way.magnitude);
+            transform.position += way * System.Math.Min(throttle * Time.deltaTime / way.magnitude, 1);
         }
         speed = (transform.position - last).magnitude / Time.deltaTime * 3.6f;
         last = transform.position;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI (UnityEngine.UI): nothing is drawn; texts, images and buttons hold their state.
+// Stand-in for Unity's UI: nothing is drawn; texts, images and buttons hold their state.
 using System;
 
 namespace UnityEngine.UI;
@@ -9,13 +9,12 @@ public class Image : Behaviour { public Sprite sprite; }
 
 public class Button : Behaviour
 {
-    public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    public ButtonClickedEvent onClick = new();
 
     public class ButtonClickedEvent
     {
         Action listeners;
         public void AddListener(Action call) => listeners += call;
-        /// <summary>The click.</summary>
         public void Invoke() => listeners?.Invoke();
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine, which can't be had here: the members the game's scripts call, and
-// the few the example needs to do the engine's part (marked "For the example"). Nothing is drawn.
+// Stand-in for the Unity engine: what the scripts call, and what the example needs to run them
+// ("For the example"). Nothing is drawn.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,8 +19,7 @@ public class Object
     {
         var source = (GameObject)original;
         var copy = new GameObject(source.name + "(Clone)") { tag = source.tag };
-        copy.transform.position = position;
-        copy.transform.rotation = rotation;
+        (copy.transform.position, copy.transform.rotation) = (position, rotation);
         foreach (var c in source.components.Skip(1))
             copy.Add((Component)c.MemberwiseClone());
         return copy;
@@ -28,12 +27,10 @@ public class Object
 
     public static void Destroy(Object o)
     {
-        if (o is GameObject g)
-            GameObject.scene.Remove(g);
-        else if (o)
-            ((Component)o).gameObject.components.Remove((Component)o);
-        if (o is not null)
-            o.destroyed = true;
+        if (o is Component c)
+            c.gameObject.components.Remove(c);
+        GameObject.scene.Remove(o as GameObject);
+        o.destroyed = true;
     }
 
     public static T FindObjectOfType<T>() where T : Object => All(true).OfType<T>().FirstOrDefault();
@@ -89,7 +86,6 @@ public class Behaviour : Component { public bool enabled = true; }
 public class MonoBehaviour : Behaviour
 {
     internal bool started;
-    // Made by the first coroutine: prefabs run none, so copies share none.
     List<(IEnumerator routine, float resumeAt)> routines;
 
     public void StartCoroutine(string methodName) => Resume((IEnumerator)Call(methodName));
@@ -111,7 +107,7 @@ public class MonoBehaviour : Behaviour
         .Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
 }
 
-public class WaitForSeconds { internal readonly float seconds; public WaitForSeconds(float seconds) => this.seconds = seconds; }
+public class WaitForSeconds(float seconds) { internal readonly float seconds = seconds; }
 
 public class Transform : Component
 {
@@ -134,7 +130,7 @@ public class Transform : Component
 public struct Vector3
 {
     public float x, y, z;
-    public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+    public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
     public static Vector3 forward => new Vector3(0, 0, 1);
     public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
@@ -154,9 +150,7 @@ public struct Quaternion
     internal Vector3 angles;
 
     public static Quaternion Euler(float x, float y, float z) => new Quaternion { angles = new Vector3(x, y, z) };
-
     public static Vector3 operator *(Quaternion q, Vector3 v) => Turn(Turn(Turn(v, q.angles.z, 0, 1), q.angles.x, 1, 2), q.angles.y, 2, 0);
-
     internal Vector3 Undo(Vector3 v) => Turn(Turn(Turn(v, -angles.y, 2, 0), -angles.x, 1, 2), -angles.z, 0, 1);
 
     // Turns v in the plane of axes a and b, from a toward b.
@@ -180,7 +174,6 @@ public static class Time { public static float deltaTime, time; }
 
 public static class Debug { public static void Log(object message) => Console.WriteLine(message); }
 
-// Kept in memory for the run.
 public static class PlayerPrefs
 {
     static readonly Dictionary<string, object> prefs = new();
@@ -197,11 +190,7 @@ public static class Resources
     public static Object Load(string path) => assets.GetValueOrDefault(path);
 
     // For the example: a prefab, out of the scene.
-    public static void Store(string path, GameObject prefab)
-    {
-        GameObject.scene.Remove(prefab);
-        assets[path] = prefab;
-    }
+    public static void Store(string path, GameObject prefab) => GameObject.scene.Remove((GameObject)(assets[path] = prefab));
 
     public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.All(false).OfType<T>().ToArray();
 }
@@ -211,7 +200,6 @@ public static class Application
     // Build indices, in the order the levels are first loaded.
     static readonly List<string> levels = new();
     static string next;
-
     // For the example: builds the named level's objects.
     public static Action<string> sceneLoader;
 
@@ -219,7 +207,7 @@ public static class Application
     public static void LoadLevel(string name) => next = name;
     public static void LoadLevel(int index) => next = levels[index];
 
-    // For the example: a frame, then the level load asked for.
+    // For the example: a frame, then the load asked for.
     public static void RunFrame(float deltaTime)
     {
         Time.time += Time.deltaTime = deltaTime;
@@ -232,8 +220,7 @@ public static class Application
         GameObject.scene.FindAll(g => !g.kept).ForEach(Object.Destroy);
         if (!levels.Contains(next))
             levels.Add(next);
-        loadedLevel = levels.IndexOf(next);
-        next = null;
+        (loadedLevel, next) = (levels.IndexOf(next), null);
         sceneLoader(levels[loadedLevel]);
     }
 
@@ -245,7 +232,7 @@ public static class Application
                 phase(b);
     }
 
-    // For the example: every object goes, kept ones too.
+    // For the tests: every object goes.
     public static void Quit()
     {
         GameObject.scene.ToList().ForEach(Object.Destroy);
@@ -270,7 +257,7 @@ public class Camera : Behaviour
 
 public class Texture2D : Object { }
 
-public class Sprite : Object { public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite(); }
+public class Sprite : Object { public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new(); }
 
 public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 
@@ -281,7 +268,7 @@ public class LocalUser
 {
     public string account, userName = "";
     public bool authenticated;
-    public Texture2D image = new Texture2D();
+    public Texture2D image = new();
 
     public void Authenticate(Action<bool> callback)
     {
@@ -291,4 +278,4 @@ public class LocalUser
     }
 }
 
-public static class Social { public static LocalUser localUser = new LocalUser(); }
+public static class Social { public static LocalUser localUser = new(); }

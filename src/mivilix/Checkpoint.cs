@@ -2,10 +2,7 @@ using UnityEngine;
 
 namespace mivilix
 {
-    /// <summary>
-    /// A point of the track that the cars pass in turn; the one that ends a lap is the finish line.
-    /// The race starts at the one named "Checkpoint1".
-    /// </summary>
+    /// <summary>A point that the cars pass in turn; the race starts at "Checkpoint1".</summary>
     public class Checkpoint : MonoBehaviour
     {
         public Checkpoint nextCheckpoint;

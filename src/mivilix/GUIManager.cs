@@ -2,9 +2,7 @@ using UnityEngine;
 
 namespace mivilix
 {
-    /// <summary>
-    /// The main menu's manager: signs the player in and holds the profile that the lobby shows.
-    /// </summary>
+    /// <summary>The main menu's manager: signs in and holds the profile that the lobby shows.</summary>
     public class GUIManager : MonoBehaviour
     {
         public static GUIManager instance;

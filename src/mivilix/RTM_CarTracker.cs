@@ -3,10 +3,7 @@ using UnityEngine;
 
 namespace mivilix
 {
-    /// <summary>
-    /// Follows one car round the checkpoints: near its current checkpoint it heads for the next, the
-    /// one that ends a lap adds a lap, and after the last lap the car is FINISHED.
-    /// </summary>
+    /// <summary>Follows one car round the checkpoints and laps; after the last lap it is FINISHED.</summary>
     public class RTM_CarTracker : MonoBehaviour, IComparable<RTM_CarTracker>
     {
         const int laps = 3;
@@ -26,11 +23,17 @@ namespace mivilix
                 return;
             checkpointsPassed++;
             if (currentWaypoint.endsLap && ++lapsCompleted == laps)
-            {
-                state = RaceState.FINISHED;
-                finishTime = Time.time;
-            }
+                Finish();
             currentWaypoint = currentWaypoint.nextCheckpoint;
+        }
+
+        /// <summary>Once, though the opponent's message comes every frame.</summary>
+        public void Finish()
+        {
+            if (state == RaceState.FINISHED)
+                return;
+            state = RaceState.FINISHED;
+            finishTime = Time.time;
         }
 
         float DistanceToWaypoint()
@@ -38,10 +41,7 @@ namespace mivilix
             return Vector3.Distance(transform.position, currentWaypoint.transform.position);
         }
 
-        /// <summary>
-        /// The leader first: finished cars, the earlier finish first; then more checkpoints passed
-        /// (so more laps); then nearer its next checkpoint.
-        /// </summary>
+        /// <summary>The leader first: the earlier finish, more checkpoints passed, nearer the next.</summary>
         public int CompareTo(RTM_CarTracker other)
         {
             bool finished = state == RaceState.FINISHED;

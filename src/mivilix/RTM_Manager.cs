@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace mivilix
 {
-    /// <summary>One player of the match: the name shown, the car's resource name and the car spawned.</summary>
+    /// <summary>One player: the name shown, the car's resource name and the car spawned.</summary>
     [System.Serializable]
     public class RTM_Player
     {
@@ -11,10 +11,7 @@ namespace mivilix
         public GameObject carObj;
     }
 
-    /// <summary>
-    /// Holds the match across scene loads: the two players (0 is the local one, 1 the opponent or,
-    /// offline, the AI car), the car the cameras follow, the race state and the winner.
-    /// </summary>
+    /// <summary>The match, across loads: players 0 (local) and 1 (the opponent or AI car).</summary>
     public class RTM_Manager : MonoBehaviour
     {
         public static RTM_Manager instance;
@@ -32,14 +29,41 @@ namespace mivilix
             DontDestroyOnLoad(gameObject);
         }
 
-        /// <summary>Spawns the online players' cars; comes with the online race.</summary>
         public void Instantiate()
         {
+            GameObject[] spawner = GameObject.FindGameObjectsWithTag("startposition");
+            for (int i = 0; i < players.Length; i++)
+                players[i].carObj = Instantiate(Resources.Load("PlayerCars/" + players[i].carName), spawner[i].transform.position, spawner[i].transform.rotation) as GameObject;
+            CurrentPlayer = players[0].carObj;
         }
 
-        /// <summary>The opponent's messages; handled with the online race.</summary>
+        /// <summary>The opponent's messages: a tag, then after ':' its name.</summary>
         public void OnRealTimeMessageReceived(bool isReliable, string senderId, byte[] data)
         {
+            string msg = System.Text.Encoding.Default.GetString(data);
+            string sender = msg.Substring(msg.IndexOf(':') + 1);
+            RTM_LevelLoader race = RTM_LevelLoader.instance;
+            if (msg.StartsWith("readyLobby:"))
+            {
+                players[1].name = sender;
+                isReady1 = true;
+                RTM_Menu.instance.readyLbl1.gameObject.SetActive(true);
+                if (RTM_Menu.instance.readyLbl0.gameObject.activeSelf)
+                    Application.LoadLevel("RTM_Map1");
+            }
+            else if (msg.StartsWith("RaceFinished:"))
+                players[1].carObj.GetComponent<RTM_CarTracker>().Finish();
+            else if (msg.StartsWith("Rematch:"))
+            {
+                race.promptPanel.SetActive(true);
+                race.PrompText.text = sender + " asks for a Rematch";
+                race.Accept.gameObject.SetActive(true);
+                race.Decline.gameObject.SetActive(true);
+            }
+            else if (msg == "Accept")
+                Application.LoadLevel(Application.loadedLevel);
+            else if (msg == "Decline")
+                race.promptPanel.SetActive(false);
         }
     }
 }
