@@ -153,8 +153,9 @@ public class Example
     void Frame()
     {
         var car = RTM_Manager.instance.CurrentPlayer;
-        if (car)
-            (car.GetComponent<RCC_CarControllerV3>().destination, car.GetComponent<RCC_CarControllerV3>().throttle) = (car.GetComponent<RTM_CarTracker>().currentWaypoint.transform, speed);
+        var hands = car ? car.GetComponent<RCC_CarControllerV3>() : null;
+        if (hands)
+            (hands.destination, hands.throttle) = (car.GetComponent<RTM_CarTracker>().currentWaypoint.transform, speed);
         int before = loads;
         Application.RunFrame(0.1f);
         foreach (var o in Resources.FindObjectsOfTypeAll<GameObject>())
