@@ -162,10 +162,11 @@ public class RTM_LevelLoader: MonoBehaviour {
             mphLbl.text = rtm.players[1].carObj.GetComponent<RCC_CarControllerV3>().speed.ToString("0") + "/MPH";
         }
 
-        // Once the local car finishes, this block runs again on every later frame, sending the
-        // message and refreshing the results each time.
+        // Once the local car finishes, this block runs again on every later frame, refreshing the
+        // results each time; the message is sent on the first.
         if (localCar.state == RaceState.FINISHED)
         {
+            bool justFinished = state != RaceState.FINISHED;
             state = RaceState.FINISHED;
 
             if (rtm.players[0].carObj.GetComponent<RTM_CarTracker>().currentPosition == 1)
@@ -187,7 +188,8 @@ public class RTM_LevelLoader: MonoBehaviour {
             // Other clients match on the "RaceFinished:" prefix, so the tag text must match theirs
             // exactly.
             byte[] data = System.Text.Encoding.Default.GetBytes(msg1);
-            GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessageToAll(false, data);
+            if (justFinished)
+                GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessageToAll(true, data);
 
             raceResult();
         }
@@ -204,7 +206,7 @@ public class RTM_LevelLoader: MonoBehaviour {
     /// </summary>
     void fakeMatchStat() {
 
-        if (rtm.players [1].carObj.GetComponent<RTM_CarTracker> ().state == RaceState.FINISHED) {
+        if (localCar.state != RaceState.FINISHED && rtm.players [1].carObj.GetComponent<RTM_CarTracker> ().state == RaceState.FINISHED) {
             instance.Winlose.gameObject.SetActive (true);
             instance.Winlose.text = "YOU LOSE...!!!";
             rtm.Winner = rtm.players [1].name;

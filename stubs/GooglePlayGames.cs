@@ -1,7 +1,5 @@
-// Stand-in for Google Play Games (a game's server): messages sent are printed (one sent frame after
-// frame, once) and kept.
+// Stand-in for Google Play Games (a game's server): messages sent are printed and kept.
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -21,8 +19,7 @@ public class RealTimeMultiplayer
     public void SendMessageToAll(bool reliable, byte[] data)
     {
         string message = Encoding.Default.GetString(data);
-        if (message != sent.LastOrDefault())
-            System.Console.WriteLine("sent: " + message);
+        System.Console.WriteLine("sent: " + message);
         sent.Add(message);
     }
 }

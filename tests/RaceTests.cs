@@ -30,6 +30,7 @@ public class RaceTests
     void Play(float speed, params string[] commands) => Play(null, speed, commands);
     void Online(params string[] commands) => Play("Alice", 30, commands);
     void Printed(string text) => Assert.Contains(text, printed.ToString());
+    string Sent => string.Join(" ", GooglePlayGames.PlayGamesPlatform.Instance.RealTime.sent);
 
     void BothCarsOnTheGrid()
     {
@@ -65,7 +66,8 @@ public class RaceTests
         Assert.Equal("Lap : 1/3", race.LapsLbl.text);
         Play(30, "wait 29");
         Assert.Equal("YOU WIN...!!! Player AI Winner Losser Player", Texts(race.Winlose, race.NameLbl[0], race.NameLbl[1], race.StatusLbl[0], race.StatusLbl[1]));
-        Printed("sent: RaceFinished:Player");
+        Play(30, "wait 20");
+        Assert.Equal("RaceFinished:Player", Sent);
         Play(30, "MainMenu");
         Assert.Equal(coins + 100, PlayerPrefs.GetInt("totalCoins"));
         Printed("ads: interstitial shown");
@@ -163,6 +165,6 @@ public class RaceTests
         first = race;
         Online("msg Accept");
         Assert.True(race && !first);
-        Assert.Equal("readyLobby:Alice Rematch:Alice Decline Accept", string.Join(" ", GooglePlayGames.PlayGamesPlatform.Instance.RealTime.sent));
+        Assert.Equal("readyLobby:Alice Rematch:Alice Decline Accept", Sent);
     }
 }

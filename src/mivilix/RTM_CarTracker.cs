@@ -27,7 +27,7 @@ namespace mivilix
             currentWaypoint = currentWaypoint.nextCheckpoint;
         }
 
-        /// <summary>Once, though the opponent's message comes every frame.</summary>
+        /// <summary>Once, though the opponent's message may come again.</summary>
         public void Finish()
         {
             if (state == RaceState.FINISHED)
