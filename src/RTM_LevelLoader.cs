@@ -184,10 +184,9 @@ public class RTM_LevelLoader: MonoBehaviour {
             }
 
 
-            string msg1 = "RaceFinished:" + Social.localUser.userName;
             // Other clients match on the "RaceFinished:" prefix, so the tag text must match theirs
             // exactly.
-            byte[] data = System.Text.Encoding.Default.GetBytes(msg1);
+            byte[] data = System.Text.Encoding.Default.GetBytes("RaceFinished:" + Social.localUser.userName);
             if (justFinished)
                 GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessageToAll(true, data);
 
@@ -240,11 +239,9 @@ public class RTM_LevelLoader: MonoBehaviour {
         navObj[1].transform.position = rtm.players[1].carObj.transform.position;
         // Lifts the label 2.1 world units above the opponent's car before projecting it to the
         // screen.
-        Vector3 pos1 = Camera.main.WorldToScreenPoint(navObj[1].transform.position+ (new Vector3(0,2.1f,0)));
-		NameFollowLbl.transform.position = pos1;
+		NameFollowLbl.transform.position = Camera.main.WorldToScreenPoint(navObj[1].transform.position+ (new Vector3(0,2.1f,0)));
 
-		Vector3 pos2 = Camera.main.WorldToScreenPoint(rtm.players[0].carObj.transform.position);
-		mphLbl.transform.position = pos2;
+		mphLbl.transform.position = Camera.main.WorldToScreenPoint(rtm.players[0].carObj.transform.position);
 
 	}
 
@@ -334,8 +331,7 @@ public class RTM_LevelLoader: MonoBehaviour {
     }
 
     public void Rematch() {
-        string msg1 = "Rematch:" + Social.localUser.userName;
-        byte[] data = System.Text.Encoding.Default.GetBytes(msg1);
+        byte[] data = System.Text.Encoding.Default.GetBytes("Rematch:" + Social.localUser.userName);
         GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessageToAll(false, data);
         promptPanel.SetActive(true);
         PrompText.text = "A Message has been sent to the Opponent \n Please Wait...!!!";
@@ -347,15 +343,13 @@ public class RTM_LevelLoader: MonoBehaviour {
         // The reload is requested before the "Accept" message is sent; the send still happens in
         // this frame.
         Application.LoadLevel(Application.loadedLevel);
-        string msg1 = "Accept";
-        byte[] data = System.Text.Encoding.Default.GetBytes(msg1);
+        byte[] data = System.Text.Encoding.Default.GetBytes("Accept");
         GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessageToAll(false, data);
     }
 
     public void DeclineReq() {
         promptPanel.SetActive(false); 
-        string msg1 = "Decline";
-        byte[] data = System.Text.Encoding.Default.GetBytes(msg1);
+        byte[] data = System.Text.Encoding.Default.GetBytes("Decline");
         GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessageToAll(false, data);
     }
 

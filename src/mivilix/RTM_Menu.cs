@@ -51,8 +51,7 @@ namespace mivilix
             if (!GooglePlayGames.PlayGamesPlatform.Instance.localUser.authenticated)
                 GUIManager.instance.Authenticate();
 
-            Button btn5 = CancelBt.GetComponent<Button>();
-            btn5.onClick.AddListener(Cancel);
+            CancelBt.onClick.AddListener(Cancel);
 
         }
 
@@ -84,8 +83,7 @@ namespace mivilix
         {
             readyLbl0.gameObject.SetActive(true);
             // The receiving side keys on the "readyLobby:" prefix.
-            string msg1 = "readyLobby:" + Social.localUser.userName;
-            byte[] data = System.Text.Encoding.Default.GetBytes(msg1);
+            byte[] data = System.Text.Encoding.Default.GetBytes("readyLobby:" + Social.localUser.userName);
             GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessageToAll(false, data);
             if (readyLbl1.gameObject.activeSelf)
             {
