@@ -63,7 +63,7 @@ public class RTM_LevelLoader: MonoBehaviour {
 
 	
 	void Start() {
-		rtm = FindObjectOfType<RTM_Manager> ().GetComponent<RTM_Manager>();
+		rtm = FindObjectOfType<RTM_Manager> ();
 		StartCoroutine ("prestart");
 
 		// With fakeMatch, both cars are spawned here and slot 1 becomes an AI car; otherwise the

@@ -1,5 +1,4 @@
 using UnityEngine;
-using mivilix;
 namespace mivilix {
     /// <summary>
     /// Chase camera that follows the manager's current player car, easing toward its heading and
