@@ -184,11 +184,13 @@ public class RTM_LevelLoader: MonoBehaviour {
             }
 
 
-            // Other clients match on the "RaceFinished:" prefix, so the tag text must match theirs
-            // exactly.
-            byte[] data = System.Text.Encoding.Default.GetBytes("RaceFinished:" + Social.localUser.userName);
             if (justFinished)
+            {
+                // Other clients match on the "RaceFinished:" prefix, so the tag text must match theirs
+                // exactly.
+                byte[] data = System.Text.Encoding.Default.GetBytes("RaceFinished:" + Social.localUser.userName);
                 GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessageToAll(true, data);
+            }
 
             raceResult();
         }
